@@ -54,13 +54,15 @@ namespace kjv_parser
 		{
 			int outputFilesSplit = 0;
 
-			string filename = "C:\\Bible\\kjv12\\KJV12.TXT";
+			// the first argument names the folder that holds KJV12.TXT and receives the XML files
+			string folder = args.Length > 0 ? args[0] : "C:\\Bible\\kjv12";
+			string filename = Path.Combine(folder, "KJV12.TXT");
 
 			using (StreamReader sr = File.OpenText(filename))
 			{
 				string s;
 
-				OpenIndexFile("C:\\Bible\\kjv12\\index.xml");
+				OpenIndexFile(Path.Combine(folder, "index.xml"));
 
 				while ((s = sr.ReadLine()) != null)
 				{
@@ -91,7 +93,7 @@ namespace kjv_parser
 							if (bookStart)
 							{
 								// create bookX.txt
-								OpenOutputFile("C:\\Bible\\kjv12\\book" + (++outputFilesSplit) + ".xml");
+								OpenOutputFile(Path.Combine(folder, "book" + (++outputFilesSplit) + ".xml"));
 								// output the "book" opening tags
 								bookCount++;
 								WriteBook(s);
@@ -135,8 +137,8 @@ namespace kjv_parser
 				{
 					CloseVerse();
 					CloseBook();
+					CloseOutputFile();
 				}
-				CloseOutputFile();
 				CloseIndexFile();
 			}
 		}
