@@ -133,7 +133,7 @@ namespace kjv_parser
 				// After the last line, the final verse and book are still open. If the input is
 				// empty, no book file was ever opened, so closing the output here would fail on a
 				// null writer.
-				if (lineCount > 0)
+				if (bookCount > 0)
 				{
 					CloseVerse();
 					CloseBook();

@@ -59,10 +59,14 @@ namespace kjv_parser.Tests
 		[Fact]
 		public void EmptyTextWritesAnEmptyIndexAndNoBook()
 		{
-			string folder = Run("", out _);
+			// an empty text, and one of only skipped lines, hold no book line
+			foreach (string text in new[] { "", "\n \n" })
+			{
+				string folder = Run(text, out _);
 
-			Assert.Equal(HEADER + "<KJV></KJV>", File.ReadAllText(Path.Combine(folder, "index.xml")));
-			Assert.False(File.Exists(Path.Combine(folder, "book1.xml")));
+				Assert.Equal(HEADER + "<KJV></KJV>", File.ReadAllText(Path.Combine(folder, "index.xml")));
+				Assert.False(File.Exists(Path.Combine(folder, "book1.xml")));
+			}
 		}
 	}
 }
