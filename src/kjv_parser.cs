@@ -246,7 +246,6 @@ namespace kjv_parser
 		private static ELEMENT IsChapterOrVerse(string inputLine)
 		{
 			ELEMENT isElement = ELEMENT.IS_IGNORED;
-			int verse;
 
 			if (inputLine.Length > 0)
 			{
@@ -260,7 +259,7 @@ namespace kjv_parser
 				{
 					isElement = ELEMENT.IS_IGNORED;
 				}
-				else if (int.TryParse(inputLine.Substring(0,1), out verse))
+				else if (int.TryParse(inputLine.Substring(0,1), out _))
 				{
 					isElement = ELEMENT.IS_VERSE;
 				}
